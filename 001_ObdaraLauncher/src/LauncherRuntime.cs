@@ -20,6 +20,10 @@ namespace ObdaraLauncher
         public List<ManifestEntry> files { get; set; }
     }
 
+    public sealed class ManifestEntry
+    {
+    }
+
     public sealed class ChannelCatalog
     {
         public string product { get; set; }
