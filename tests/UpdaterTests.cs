@@ -29,7 +29,7 @@ namespace ObdaraLauncher.Tests
             string package = NewFolder();
             CompilerParameters options = new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(package, "ObdaraLauncher.exe") };
             CompilerResults built = new CSharpCodeProvider().CompileAssemblyFromSource(options,
-                "class P { static void Main() { System.IO.File.WriteAllText(\"started.txt\", System.Environment.CurrentDirectory); } }");
+                "class P { static void Main() { System.IO.File.WriteAllText(\"sign.tmp\", System.Environment.CurrentDirectory); System.IO.File.Move(\"sign.tmp\", \"started.txt\"); } }");
             Assert.Empty(built.Errors);
             Directory.CreateDirectory(Path.Combine(package, "data"));
             File.WriteAllText(Path.Combine(package, "data", "realms.txt"), "new");
