@@ -25,13 +25,15 @@ namespace ObdaraLauncher.Tests
         [Fact]
         public void SettingsFileReplacesOnlyTheKeysItHolds()
         {
-            LauncherSettings empty = Json.Deserialize<LauncherSettings>("{}");
-            Assert.Equal(new object[] { null, "https://patch.launcher.example", "classic-live", true, 24, false },
-                new object[] { empty.clientRoot, empty.patchBase, empty.selectedChannel, empty.musicAutoplay, empty.musicVolume, empty.minimizeOnPlay });
-
-            LauncherSettings read = Json.Deserialize<LauncherSettings>("{\"clientRoot\":\"C:\\\\Games\",\"musicVolume\":80}");
+            Assert.Equal(new object[] { null, "https://patch.launcher.example", "classic-live", true, 24, false }, ReadSettings("{}"));
             Assert.Equal(new object[] { "C:\\Games", "https://patch.launcher.example", "classic-live", true, 80, false },
-                new object[] { read.clientRoot, read.patchBase, read.selectedChannel, read.musicAutoplay, read.musicVolume, read.minimizeOnPlay });
+                ReadSettings("{\"clientRoot\":\"C:\\\\Games\",\"musicVolume\":80}"));
+        }
+
+        private static object[] ReadSettings(string document)
+        {
+            LauncherSettings settings = Json.Deserialize<LauncherSettings>(document);
+            return new object[] { settings.clientRoot, settings.patchBase, settings.selectedChannel, settings.musicAutoplay, settings.musicVolume, settings.minimizeOnPlay };
         }
 
         [Fact]
