@@ -53,9 +53,10 @@ namespace RalmeNia
                     try
                     {
                         Process old = Process.GetProcessById(pid);
-                        old.WaitForExit(30000);
+                        if (!old.WaitForExit(30000))
+                            throw new TimeoutException("The old launcher did not exit.");
                     }
-                    catch
+                    catch (ArgumentException)
                     {
                     }
                 }
@@ -63,21 +64,28 @@ namespace RalmeNia
                 Thread.Sleep(500);
 
                 string staging = Path.Combine(Path.GetTempPath(), "ObdaraLauncherStage-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(staging);
-                ZipFile.ExtractToDirectory(packagePath, staging);
-
                 string settingsPath = Path.Combine(installRoot, "launcher-settings.json");
                 string preservedSettings = Path.Combine(Path.GetTempPath(), "obdara-launcher-settings-" + Guid.NewGuid().ToString("N") + ".json");
-                if (File.Exists(settingsPath))
-                    File.Copy(settingsPath, preservedSettings, true);
-
-                Directory.CreateDirectory(installRoot);
-                CopyDirectory(staging, installRoot);
-
-                if (File.Exists(preservedSettings))
+                try
                 {
-                    File.Copy(preservedSettings, settingsPath, true);
-                    try { File.Delete(preservedSettings); } catch { }
+                    Directory.CreateDirectory(staging);
+                    ZipFile.ExtractToDirectory(packagePath, staging);
+
+                    if (File.Exists(settingsPath))
+                        File.Copy(settingsPath, preservedSettings, true);
+
+                    Directory.CreateDirectory(installRoot);
+                    CopyDirectory(staging, installRoot);
+                }
+                finally
+                {
+                    if (File.Exists(preservedSettings))
+                    {
+                        File.Copy(preservedSettings, settingsPath, true);
+                        try { File.Delete(preservedSettings); } catch { }
+                    }
+
+                    try { Directory.Delete(staging, true); } catch { }
                 }
 
                 string exePath = Path.Combine(installRoot, exeName);
@@ -90,7 +98,6 @@ namespace RalmeNia
                 startInfo.UseShellExecute = true;
                 Process.Start(startInfo);
 
-                try { Directory.Delete(staging, true); } catch { }
                 try { File.Delete(packagePath); } catch { }
                 return 0;
             }
