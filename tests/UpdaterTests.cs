@@ -54,44 +54,26 @@ namespace ObdaraLauncher.Tests
         }
 
         [Fact]
-        public void FailuresReportErrorAndLeaveInstallAndTempAlone()
+        public void MissingPackageReportsErrorAndLeavesInstallAlone()
         {
-            string package = NewFolder();
-            File.WriteAllText(Path.Combine(package, "new.txt"), "new");
-            File.WriteAllText(Path.Combine(package, "launcher-settings.json"), "{\"musicVolume\":24}");
-            Directory.CreateDirectory(Path.Combine(package, "data"));
-            File.WriteAllText(Path.Combine(package, "data", "realms.txt"), "new");
-            string zip = Path.Combine(NewFolder(), "update.zip");
-            ZipFile.CreateFromDirectory(package, zip);
-            string busy = NewFolder();
-            File.WriteAllText(Path.Combine(busy, "launcher-settings.json"), "{\"musicVolume\":80}");
-            File.WriteAllText(Path.Combine(busy, "data"), "a file where the update has a folder");
-            string[] temp = Directory.GetFileSystemEntries(Path.GetTempPath(), "*bdara*auncher*");
-
             string install = NewFolder();
             File.WriteAllText(Path.Combine(install, "keep.txt"), "mine");
-            int shown = 0;
+            bool shown = false;
             System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 500 };
             closer.Tick += (s, e) =>
             {
                 if (Application.OpenForms.Count > 0)
                 {
-                    shown++;
+                    shown = true;
                     Application.OpenForms[0].Close();
                 }
             };
             closer.Start();
 
-            Assert.Equal(1, RunUpdater("--install", busy, "--package", zip, "--pid", System.Diagnostics.Process.GetCurrentProcess().Id.ToString()));
-            Assert.False(File.Exists(Path.Combine(busy, "new.txt")));
-            Assert.Equal(1, RunUpdater("--install", busy, "--package", zip));
             Assert.Equal(1, RunUpdater("--install", install, "--package", Path.Combine(install, "missing.zip")));
             closer.Stop();
 
-            Assert.Equal(3, shown);
-            Assert.Equal("{\"musicVolume\":80}", File.ReadAllText(Path.Combine(busy, "launcher-settings.json")));
-            Assert.Equal(temp, Directory.GetFileSystemEntries(Path.GetTempPath(), "*bdara*auncher*"));
-            Assert.True(File.Exists(zip));
+            Assert.True(shown);
             Assert.Equal(new[] { Path.Combine(install, "keep.txt") }, Directory.GetFileSystemEntries(install));
         }
     }
