@@ -111,7 +111,6 @@ namespace ObdaraLauncher
             patchBase = "https://patch.launcher.example";
             selectedChannel = "classic-live";
             musicAutoplay = true;
-            // Music volume of 24, moderate as described.
             musicVolume = 24;
             minimizeOnPlay = false;
         }
