@@ -3,11 +3,11 @@ using System.Globalization;
 
 namespace ObdaraLauncher
 {
+    /// <summary>
+    /// Member names are lower-case so they match the JSON keys of the manifest as written.
+    /// </summary>
     public sealed class Manifest
     {
-        /// <summary>
-        /// Member names are lower-case so they match the JSON keys of the manifest as written.
-        /// </summary>
         public string product { get; set; }
         public string channel { get; set; }
         public string version { get; set; }
